@@ -1,0 +1,810 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+unsafe internal partial class Module
+{
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern int rand();
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXVECTOR3 *D3DXVec3TransformCoord(D3DXVECTOR3 *p0, D3DXVECTOR3 *p1, D3DXMATRIX *p2);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern double atan2(double p0, double p1);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern double sin(double p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern double sqrt(double p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixMultiply(D3DXMATRIX *p0, D3DXMATRIX *p1, D3DXMATRIX *p2);
+
+  [DllImport("User32.dll")]
+  public static extern int SetWindowPos(HWND__ *p0, HWND__ *p1, int p2, int p3, int p4, int p5, uint p6);
+
+  [DllImport("User32.dll")]
+  public static extern int AdjustWindowRect(tagRECT *p0, uint p1, int p2);
+
+  [DllImport("User32.dll")]
+  public static extern int SetWindowLongA(HWND__ *p0, int p1, int p2);
+
+  [DllImport("Kernel32.dll")]
+  public static extern int SetCurrentDirectoryA(sbyte *p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern sbyte *strcat(sbyte *p0, sbyte *p1);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern sbyte *strcpy(sbyte *p0, sbyte *p1);
+
+  [DllImport("Kernel32.dll")]
+  public static extern uint GetCurrentDirectoryA(uint p0, sbyte *p1);
+
+  [DllImport("User32.dll")]
+  public static extern int MessageBoxA(HWND__ *p0, sbyte *p1, sbyte *p2, uint p3);
+
+  [DllImport("User32.dll")]
+  public static extern void PostQuitMessage(int p0);
+
+  [DllImport("User32.dll")]
+  public static extern int ScreenToClient(HWND__ *p0, tagPOINT *p1);
+
+  [DllImport("User32.dll")]
+  public static extern int GetCursorPos(tagPOINT *p0);
+
+  [DllImport("User32.dll")]
+  public static extern int ShowCursor(int p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXVECTOR2 *D3DXVec2TransformCoord(D3DXVECTOR2 *p0, D3DXVECTOR2 *p1, D3DXMATRIX *p2);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixTranslation(D3DXMATRIX *p0, float p1, float p2, float p3);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixRotationZ(D3DXMATRIX *p0, float p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixScaling(D3DXMATRIX *p0, float p1, float p2, float p3);
+
+  [DllImport("User32.dll")]
+  public static extern short GetAsyncKeyState(int p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXVECTOR3 *D3DXVec3Project(D3DXVECTOR3 *p0, D3DXVECTOR3 *p1, _D3DVIEWPORT9 *p2, D3DXMATRIX *p3, D3DXMATRIX *p4, D3DXMATRIX *p5);
+
+  [DllImport("User32.dll")]
+  public static extern int GetKeyboardState(byte *p0);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint timeGetTime();
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void *memset(void *p0, int p1, uint p2);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int WSACleanup();
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void free(void *p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int send(uint p0, sbyte *p1, int p2, int p3);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void *memcpy(void *p0, void *p1, uint p2);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void *malloc(uint p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int WSAGetLastError();
+
+  [DllImport("msvcrt.dll", EntryPoint = "??3@YAXPAX@Z", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void delete(void *p0);
+
+  [DllImport("Kernel32.dll")]
+  public static extern uint GetPrivateProfileStringA(sbyte *p0, sbyte *p1, sbyte *p2, sbyte *p3, uint p4, sbyte *p5);
+
+  [DllImport("User32.dll")]
+  public static extern int DefWindowProcA(HWND__ *p0, uint p1, uint p2, int p3);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint timeEndPeriod(uint p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern uint fwrite(void *p0, uint p1, uint p2, _iobuf *p3);
+
+  [DllImport("User32.dll")]
+  public static extern int GetWindowRect(HWND__ *p0, tagRECT *p1);
+
+  [DllImport("User32.dll")]
+  public static extern int DispatchMessageA(tagMSG *p0);
+
+  [DllImport("User32.dll")]
+  public static extern int TranslateMessage(tagMSG *p0);
+
+  [DllImport("User32.dll")]
+  public static extern int GetMessageA(tagMSG *p0, HWND__ *p1, uint p2, uint p3);
+
+  [DllImport("User32.dll")]
+  public static extern int PeekMessageA(tagMSG *p0, HWND__ *p1, uint p2, uint p3, uint p4);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void srand(uint p0);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint timeBeginPeriod(uint p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern int fclose(_iobuf *p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern uint fread(void *p0, uint p1, uint p2, _iobuf *p3);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern _iobuf *fopen(sbyte *p0, sbyte *p1);
+
+  [DllImport("User32.dll")]
+  public static extern HWND__ *SetFocus(HWND__ *p0);
+
+  [DllImport("User32.dll")]
+  public static extern int UpdateWindow(HWND__ *p0);
+
+  [DllImport("User32.dll")]
+  public static extern int ShowWindow(HWND__ *p0, int p1);
+
+  [DllImport("User32.dll")]
+  public static extern HWND__ *CreateWindowExA(uint p0, sbyte *p1, sbyte *p2, uint p3, int p4, int p5, int p6, int p7, HWND__ *p8, HMENU__ *p9, HINSTANCE__ *p10, void *p11);
+
+  [DllImport("User32.dll")]
+  public static extern ushort RegisterClassExA(tagWNDCLASSEXA *p0);
+
+  [DllImport("Gdi32.dll")]
+  public static extern void *GetStockObject(int p0);
+
+  [DllImport("User32.dll")]
+  public static extern HICON__ *LoadCursorA(HINSTANCE__ *p0, sbyte *p1);
+
+  [DllImport("User32.dll")]
+  public static extern HICON__ *LoadIconA(HINSTANCE__ *p0, sbyte *p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXVECTOR3 *D3DXVec3Normalize(D3DXVECTOR3 *p0, D3DXVECTOR3 *p1);
+
+  [DllImport("msvcrt.dll", EntryPoint = "??2@YAPAXI@Z", CallingConvention = CallingConvention.Cdecl)]
+  public static extern void *@new(uint p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixRotationYawPitchRoll(D3DXMATRIX *p0, float p1, float p2, float p3);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXIntersect(ID3DXBaseMesh *p0, D3DXVECTOR3 *p1, D3DXVECTOR3 *p2, int *p3, uint *p4, float *p5, float *p6, float *p7, ID3DXBuffer **p8, uint *p9);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixInverse(D3DXMATRIX *p0, float *p1, D3DXMATRIX *p2);
+
+  [DllImport("Kernel32.dll")]
+  public static extern void Sleep(uint p0);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern double cos(double p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixLookAtLH(D3DXMATRIX *p0, D3DXVECTOR3 *p1, D3DXVECTOR3 *p2, D3DXVECTOR3 *p3);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixPerspectiveFovLH(D3DXMATRIX *p0, float p1, float p2, float p3, float p4);
+
+  [DllImport("User32.dll")]
+  public static extern int SetCursorPos(int p0, int p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXCreateFontA(IDirect3DDevice9 *p0, int p1, uint p2, uint p3, uint p4, int p5, uint p6, uint p7, uint p8, uint p9, sbyte *p10, ID3DXFont **p11);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXCreateSprite(IDirect3DDevice9 *p0, ID3DXSprite **p1);
+
+  [DllImport("d3d9.dll")]
+  public static extern IDirect3D9 *Direct3DCreate9(uint p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXCreateTextureFromFileExA(IDirect3DDevice9 *p0, sbyte *p1, uint p2, uint p3, uint p4, uint p5, int p6, int p7, uint p8, uint p9, uint p10, _D3DXIMAGE_INFO *p11, tagPALETTEENTRY *p12, IDirect3DTexture9 **p13);
+
+  [DllImport("dsound.dll")]
+  public static extern int DirectSoundCreate8(_GUID *p0, IDirectSound8 **p1, IUnknown *p2);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixRotationX(D3DXMATRIX *p0, float p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern D3DXMATRIX *D3DXMatrixRotationY(D3DXMATRIX *p0, float p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXIntersectTri(D3DXVECTOR3 *p0, D3DXVECTOR3 *p1, D3DXVECTOR3 *p2, D3DXVECTOR3 *p3, D3DXVECTOR3 *p4, float *p5, float *p6, float *p7);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern double tan(double p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int connect(uint p0, sockaddr *p1, int p2);
+
+  [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+  public static extern int atoi(sbyte *p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern ushort htons(ushort p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern uint inet_addr(sbyte *p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int WSAAsyncSelect(uint p0, HWND__ *p1, uint p2, int p3);
+
+  [DllImport("WS2_32.dll")]
+  public static extern uint socket(int p0, int p1, int p2);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int WSAStartup(ushort p0, WSAData *p1);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int closesocket(uint p0);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int recv(uint p0, sbyte *p1, int p2, int p3);
+
+  [DllImport("WS2_32.dll")]
+  public static extern int shutdown(uint p0, int p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXCreateTextureFromFileA(IDirect3DDevice9 *p0, sbyte *p1, IDirect3DTexture9 **p2);
+
+  [DllImport("Kernel32.dll")]
+  public static extern int lstrlenA(sbyte *p0);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXLoadMeshFromXA(sbyte *p0, uint p1, IDirect3DDevice9 *p2, ID3DXBuffer **p3, ID3DXBuffer **p4, ID3DXBuffer **p5, uint *p6, ID3DXMesh **p7);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXComputeBoundingSphere(D3DXVECTOR3 *p0, uint p1, uint p2, D3DXVECTOR3 *p3, float *p4);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXComputeBoundingBox(D3DXVECTOR3 *p0, uint p1, uint p2, D3DXVECTOR3 *p3, D3DXVECTOR3 *p4);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXGetImageInfoFromFileA(sbyte *p0, _D3DXIMAGE_INFO *p1);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXGeneratePMesh(ID3DXMesh *p0, uint *p1, _D3DXATTRIBUTEWEIGHTS *p2, float *p3, uint p4, uint p5, ID3DXPMesh **p6);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXWeldVertices(ID3DXMesh *p0, uint p1, _D3DXWELDEPSILONS *p2, uint *p3, uint *p4, uint *p5, ID3DXBuffer **p6);
+
+  [DllImport("d3dx9_43.dll")]
+  public static extern int D3DXCleanMesh(int p0, ID3DXMesh *p1, uint *p2, ID3DXMesh **p3, uint *p4, ID3DXBuffer **p5);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioAscend(HMMIO__ *p0, _MMCKINFO *p1, uint p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern int mmioRead(HMMIO__ *p0, sbyte *p1, int p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioDescend(HMMIO__ *p0, _MMCKINFO *p1, _MMCKINFO *p2, uint p3);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioClose(HMMIO__ *p0, uint p1);
+
+  [DllImport("Winmm.dll")]
+  public static extern HMMIO__ *mmioOpenA(sbyte *p0, _MMIOINFO *p1, uint p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern int mmioSeek(HMMIO__ *p0, int p1, int p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioSetInfo(HMMIO__ *p0, _MMIOINFO *p1, uint p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioAdvance(HMMIO__ *p0, _MMIOINFO *p1, uint p2);
+
+  [DllImport("Winmm.dll")]
+  public static extern uint mmioGetInfo(HMMIO__ *p0, _MMIOINFO *p1, uint p2);
+
+  public static float atan2f(float _X, float _Y)
+  {
+    // Computed in double through the C runtime and narrowed back to float.
+    float _result = (float) atan2((double) _X, (double) _Y);
+    return _result;
+  }
+
+  public static float sinf(float _X)
+  {
+    float _result = (float) sin((double) _X);
+    return _result;
+  }
+
+  public static float sqrtf(float _X)
+  {
+    float _result = (float) sqrt((double) _X);
+    return _result;
+  }
+
+  /// <summary>
+  /// Arguments are passed straight through in (y, x) order, so the result is the angle of the point
+  /// (x, y).
+  /// </summary>
+  public static float atan2(float _Y, float _X)
+  {
+    float _result = atan2f(_Y, _X);
+    return _result;
+  }
+
+  public static float sin(float _X)
+  {
+    float _result = sinf(_X);
+    return _result;
+  }
+
+  [SpecialName]
+  public static D3DXFLOAT16 *CopyFloat16(D3DXFLOAT16 *x, D3DXFLOAT16 *__unnamed000)
+  {
+    *((ushort *) x) = *((ushort *) __unnamed000);
+    return x;
+  }
+
+  [SpecialName]
+  public static D3DXVECTOR3 *InitVector3(D3DXVECTOR3 *@as, float x, float y, float z)
+  {
+    *((float *) @as) = x;
+    *((float *) @as + 1) = y;
+    *((float *) @as + 2) = z;
+    return @as;
+  }
+
+  /// <summary>
+  /// The difference x - third is written into y and returned. x itself is left unchanged.
+  /// </summary>
+  public static D3DXVECTOR3 *SubtractVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
+  {
+    InitVector3(y, *((float *) x) - *((float *) __unnamed000), *((float *) x + 1) - *((float *) __unnamed000 + 1), *((float *) x + 2) - *((float *) __unnamed000 + 2));
+    D3DXVECTOR3 *_result = y;
+    return _result;
+  }
+
+  /// <summary>
+  /// This is the Euclidean length, with the square root done in double and narrowed to float. A
+  /// zero vector gives 0.
+  /// </summary>
+  public static float D3DXVec3Length(D3DXVECTOR3 *pV)
+  {
+    float _result = sqrtf(*((float *) pV) * *((float *) pV) + *((float *) pV + 1) * *((float *) pV + 1) + *((float *) pV + 2) * *((float *) pV + 2));
+    return _result;
+  }
+
+  public static D3DXVECTOR3 *AddAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *__unnamed000)
+  {
+    *((float *) x) = *((float *) x) + *((float *) __unnamed000);
+    *((float *) x + 1) = *((float *) x + 1) + *((float *) __unnamed000 + 1);
+    *((float *) x + 2) = *((float *) x + 2) + *((float *) __unnamed000 + 2);
+    D3DXVECTOR3 *_result = x;
+    return _result;
+  }
+
+  /// <summary>
+  /// The result is x * other, written back into x. With D3DX row vectors, the transform in x
+  /// applies first, so swapping the operands changes the result.
+  /// </summary>
+  public static D3DXMATRIX *MultiplyAssignMatrix(D3DXMATRIX *x, D3DXMATRIX *__unnamed000)
+  {
+    D3DXMatrixMultiply(x, x, __unnamed000);
+    D3DXMATRIX *_result = x;
+    return _result;
+  }
+
+  [SpecialName]
+  public static D3DXVECTOR2 *InitVector2(D3DXVECTOR2 *x)
+  {
+    return x;
+  }
+
+  [SpecialName]
+  public static D3DXVECTOR3 *InitVector3(D3DXVECTOR3 *x)
+  {
+    return x;
+  }
+
+  [SpecialName]
+  public static D3DXMATRIX *InitMatrix(D3DXMATRIX *x)
+  {
+    return x;
+  }
+
+  [SpecialName]
+  public static D3DXVECTOR2 *InitVector2(D3DXVECTOR2 *z, float x, float y)
+  {
+    *((float *) z) = x;
+    *((float *) z + 1) = y;
+    return z;
+  }
+
+  /// <summary>
+  /// Only the diagonal elements 0, 5, 10 and 15 are 1. All twelve others are written as 0, so prior
+  /// contents do not matter.
+  /// </summary>
+  public static D3DXMATRIX *D3DXMatrixIdentity(D3DXMATRIX *pOut)
+  {
+    *((float *) pOut + 14) = 0.0F;
+    *((float *) pOut + 13) = 0.0F;
+    *((float *) pOut + 12) = 0.0F;
+    *((float *) pOut + 11) = 0.0F;
+    *((float *) pOut + 9) = 0.0F;
+    *((float *) pOut + 8) = 0.0F;
+    *((float *) pOut + 7) = 0.0F;
+    *((float *) pOut + 6) = 0.0F;
+    *((float *) pOut + 4) = 0.0F;
+    *((float *) pOut + 3) = 0.0F;
+    *((float *) pOut + 2) = 0.0F;
+    *((float *) pOut + 1) = 0.0F;
+    *((float *) pOut + 15) = 1.0F;
+    *((float *) pOut + 10) = 1.0F;
+    *((float *) pOut + 5) = 1.0F;
+    *((float *) pOut) = 1.0F;
+    D3DXMATRIX *_result = pOut;
+    return _result;
+  }
+
+  public static int CL_Recv_JoinInfo(_CL_PACKET_JOININFO *lpPacket_JoinInfo, sbyte *lpRBuf, int len)
+  {
+    int i = 0;
+    uint packSize = 4U;
+    // Packets are framed as [marker, length, ..., marker]. The scan tests every byte offset, and i
+    // + packSize <= len keeps the closing marker inside the received bytes. Join packets use
+    // marker 100 and a length of 4.
+    for (; i + (int) packSize <= len; i++)
+      if ((int) *((sbyte *) lpRBuf + i) == 100 && (int) *((sbyte *) lpRBuf + i + 1) == (int) packSize && (int) *((sbyte *) lpRBuf + i + (int) packSize - 1) == 100)
+      {
+        // Only the first frame that matches is taken. Any later join frame in the same buffer is
+        // left for another call.
+        memcpy((void *) lpPacket_JoinInfo, (void *) ((sbyte *) lpRBuf + i), packSize);
+        // Byte 2 of the join frame holds this client's id. A second match overwrites it.
+        MyID = *((byte *) lpPacket_JoinInfo + 2);
+        // The total is counted per accepted frame, so a short cast of 4 cannot overflow for a
+        // single packet but does wrap if it accumulates far enough.
+        SaveRecvData += (short) packSize;
+        return 1;
+      }
+
+    return 0;
+  }
+
+  public static int CL_Recv_GameInfo(_CL_PACKET_GAMEINFO *lpPacket_GameInfo, sbyte *lpRBuf, int len)
+  {
+    int i = 0;
+    uint packSize = 8U;
+    // Game frames use marker 101 and a fixed length of 8. A buffer holding fewer than 8 bytes
+    // never enters the loop, and the method returns 0.
+    for (; i + (int) packSize <= len; i++)
+      if ((int) *((sbyte *) lpRBuf + i) == 101 && (int) *((sbyte *) lpRBuf + i + 1) == (int) packSize && (int) *((sbyte *) lpRBuf + i + (int) packSize - 1) == 101)
+      {
+        // Clearing the opening marker below stops the same frame from matching again if this
+        // buffer is rescanned. A join frame, by contrast, stays matchable.
+        memcpy((void *) lpPacket_GameInfo, (void *) ((sbyte *) lpRBuf + i), packSize);
+        *((sbyte *) lpRBuf + i) = (sbyte) 0;
+        // The flag is only ever set here. Resetting it is left to whoever consumes the packet.
+        CL_Recv_GameInfo_Flg = 1;
+        SaveRecvData += (short) packSize;
+        return 1;
+      }
+
+    return 0;
+  }
+
+  public static D3DXVECTOR3 *SubtractAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *__unnamed000)
+  {
+    *((float *) x) = *((float *) x) - *((float *) __unnamed000);
+    *((float *) x + 1) = *((float *) x + 1) - *((float *) __unnamed000 + 1);
+    *((float *) x + 2) = *((float *) x + 2) - *((float *) __unnamed000 + 2);
+    D3DXVECTOR3 *_result = x;
+    return _result;
+  }
+
+  /// <summary>
+  /// The sum x + third is written into y. y may alias x, because every component is read before
+  /// InitVector3 writes.
+  /// </summary>
+  public static D3DXVECTOR3 *AddVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
+  {
+    InitVector3(y, *((float *) x) + *((float *) __unnamed000), *((float *) x + 1) + *((float *) __unnamed000 + 1), *((float *) x + 2) + *((float *) __unnamed000 + 2));
+    D3DXVECTOR3 *_result = y;
+    return _result;
+  }
+
+  /// <summary>
+  /// Packs ARGB with Alpha in the top byte and Color repeated as R, G and B, giving a gray tint.
+  /// For example, Alpha 128 and Color 255 give 0x80FFFFFF. The same value is copied to four vertex
+  /// color fields spaced 24 bytes apart.
+  /// </summary>
+  public static void SetBillBoardColor(CBillBoard *x, byte Alpha, byte Color)
+  {
+    *(int *) ((byte *) x + 648) = ((int) Alpha & 255) << 24 | ((int) Color & 255) << 16 | ((int) Color & 255) << 8 | (int) Color & 255;
+    *(int *) ((byte *) x + 624) = *(int *) ((byte *) x + 648);
+    *(int *) ((byte *) x + 600) = *(int *) ((byte *) x + 624);
+    *(int *) ((byte *) x + 576) = *(int *) ((byte *) x + 600);
+  }
+
+  public static float cosf(float _X)
+  {
+    float _result = (float) cos((double) _X);
+    return _result;
+  }
+
+  public static float cos(float _X)
+  {
+    float _result = cosf(_X);
+    return _result;
+  }
+
+  public static D3DXVECTOR3 *D3DXVec3Subtract(D3DXVECTOR3 *pOut, D3DXVECTOR3 *pV1, D3DXVECTOR3 *pV2)
+  {
+    *((float *) pOut) = *((float *) pV1) - *((float *) pV2);
+    *((float *) pOut + 1) = *((float *) pV1 + 1) - *((float *) pV2 + 1);
+    *((float *) pOut + 2) = *((float *) pV1 + 2) - *((float *) pV2 + 2);
+    D3DXVECTOR3 *_result = pOut;
+    return _result;
+  }
+
+  [SpecialName]
+  public static TLVERTEX *InitTlVertex(TLVERTEX *x)
+  {
+    InitVector3((D3DXVECTOR3 *) x);
+    InitVector2((D3DXVECTOR2 *) ((byte *) x + 16));
+    return x;
+  }
+
+  public static void UpdateCameraRotation(CCamera *x)
+  {
+    // Angles are stored in degrees and converted with pi/180, so 90 becomes about 1.5708 rad. Yaw
+    // comes from offset 536 and pitch from 532, and roll is always 0.
+    D3DXMatrixRotationYawPitchRoll((D3DXMATRIX *) ((byte *) x + 68), *(float *) ((byte *) x + 536) * 0.017453292F, *(float *) ((byte *) x + 532) * 0.017453292F, 0.0F);
+  }
+
+  public static int LoadTexture(CDirectGraphics *x, IDirect3DTexture9 **lpTex, sbyte *fname, int W, int H, uint Color)
+  {
+    // A size of 0 becomes -1, which passes to D3DX as uint.MaxValue (D3DX_DEFAULT) and takes the
+    // size from the file.
+    if (W == 0)
+      W = -1;
+    if (H == 0)
+      H = -1;
+    // The arguments are default mip levels, usage 0, format from the file, managed pool (1), no
+    // filtering (1) and default mip filtering. Color is the color key made transparent. The
+    // HRESULT collapses to 1 on success and 0 on failure.
+    return D3DXCreateTextureFromFileExA(*(IDirect3DDevice9 **) ((byte *) x + 4), fname, (uint) W, (uint) H, uint.MaxValue, 0U, 0, 1, 1U, uint.MaxValue, Color, (_D3DXIMAGE_INFO *) null, (tagPALETTEENTRY *) null, lpTex) >= 0 ? 1 : 0;
+  }
+
+  /// <summary>
+  /// Each frame spans 1/Num_x by 1/Num_y of the texture. For example, Num_x = 4 gives a step of
+  /// 0.25. Zero yields an infinite float step, not an exception. The start coordinates initialize
+  /// both the current and the starting UV pair.
+  /// </summary>
+  public static void SetExplodeFrames(CExplode *x, int Num_x, int Num_y, float Start_x, float Start_y)
+  {
+    *(float *) ((byte *) x + 676) = 1.0F / (float) Num_x;
+    *(float *) ((byte *) x + 680) = 1.0F / (float) Num_y;
+    *(float *) ((byte *) x + 668) = Start_x;
+    *(float *) ((byte *) x + 660) = Start_x;
+    *(float *) ((byte *) x + 672) = Start_y;
+    *(float *) ((byte *) x + 664) = Start_y;
+  }
+
+  public static float tanf(float _X)
+  {
+    float _result = (float) tan((double) _X);
+    return _result;
+  }
+
+  /// <summary>
+  /// Position, the three rotations and scale are kept as separate matrices inside the object, at
+  /// offsets 4, 132, 196, 260 and 324.
+  /// </summary>
+  public static void SetObjectPosition(CObject *@as, float x, float y, float z)
+  {
+    D3DXMatrixTranslation((D3DXMATRIX *) ((byte *) @as + 4), x, y, z);
+  }
+
+  /// <summary>
+  /// Each axis has its own matrix, so setting one rotation leaves the others unchanged. The angle
+  /// is given in degrees.
+  /// </summary>
+  public static void SetObjectRotationX(CObject *x, float Ang)
+  {
+    D3DXMatrixRotationX((D3DXMATRIX *) ((byte *) x + 132), Ang * 0.017453292F);
+  }
+
+  public static void SetObjectRotationY(CObject *x, float Ang)
+  {
+    D3DXMatrixRotationY((D3DXMATRIX *) ((byte *) x + 196), Ang * 0.017453292F);
+  }
+
+  public static void SetObjectRotationZ(CObject *x, float Ang)
+  {
+    D3DXMatrixRotationZ((D3DXMATRIX *) ((byte *) x + 260), Ang * 0.017453292F);
+  }
+
+  public static void SetObjectScale(CObject *@as, float x, float y, float z)
+  {
+    D3DXMatrixScaling((D3DXMATRIX *) ((byte *) @as + 324), x, y, z);
+  }
+
+  public static void DrawObject(CObject *x, IDirect3DDevice9 *lpD3DDevice)
+  {
+    bei(*(CXFile **) ((byte *) x + 528), lpD3DDevice);
+  }
+
+  public static void DrawObject(CObject *x, IDirect3DDevice9 *lpD3DDevice, int SetFaces)
+  {
+    bei(*(CXFile **) ((byte *) x + 528), lpD3DDevice, SetFaces);
+  }
+
+  /// <summary>
+  /// The connection flag and state are cleared so that a fresh socket object reads as not
+  /// connected.
+  /// </summary>
+  [SpecialName]
+  public static CSocket *InitSocket(CSocket *x)
+  {
+    *((sbyte *) x + 5268) = (sbyte) 0;
+    *(int *) ((byte *) x + 5272) = 0;
+    return x;
+  }
+
+  /// <summary>
+  /// The socket's state fields are cleared first, so the object reads as disconnected even if the
+  /// drain below fails.
+  /// </summary>
+  public static void ShutdownSocket(CSocket *x, uint sock)
+  {
+    *(int *) ((byte *) x + 5272) = 0;
+    *((sbyte *) x + 5268) = (sbyte) 0;
+    // Mode 1 stops sending only. The peer sees end of stream while this side can still read what
+    // is left.
+    shutdown(sock, 1);
+    // Incoming data is drained until recv returns 0 (peer closed) or -1 (socket error). It goes
+    // into the 4096-byte buffer at offset 1152 and is discarded.
+    do
+    {
+      int num = recv(sock, (sbyte *) x + 1152, 4096, 0);
+      *(int *) ((byte *) x + 5276) = num;
+      // On a socket error the method returns here, and neither the full shutdown nor closesocket
+      // below is reached.
+      if (num == -1)
+        return;
+    }
+    while (*(int *) ((byte *) x + 5276) != 0);
+    // Mode 2 shuts down both directions before the handle is released.
+    shutdown(sock, 2);
+    closesocket(sock);
+  }
+
+  /// <summary>
+  /// All handle fields are zeroed so the object starts with no mesh or buffers attached.
+  /// </summary>
+  [SpecialName]
+  public static CXFile *InitXFile(CXFile *x)
+  {
+    InitVector3((D3DXVECTOR3 *) ((byte *) x + 32));
+    InitVector3((D3DXVECTOR3 *) ((byte *) x + 44));
+    InitVector3((D3DXVECTOR3 *) ((byte *) x + 56));
+    *(int *) x = 0;
+    *(int *) ((byte *) x + 8) = 0;
+    *(int *) ((byte *) x + 12) = 0;
+    *(int *) ((byte *) x + 16) = 0;
+    *(int *) ((byte *) x + 20) = 0;
+    *(int *) ((byte *) x + 24) = 0;
+    *(int *) ((byte *) x + 28) = 0;
+    return x;
+  }
+
+  public static void DestroyXFile(CXFile *x)
+  {
+    bef(x);
+  }
+
+  /// <summary>
+  /// The out parameter is written only on success. On any failure the mmio handle is closed here,
+  /// so the caller has nothing to release.
+  /// </summary>
+  public static int WaveOpenFile(sbyte *strFileName, HMMIO__ **phmmioIn, tWAVEFORMATEX **ppwfxInfo, _MMCKINFO *pckInRIFF)
+  {
+    HMMIO__ *hmmioIn = (HMMIO__ *) null;
+    // Flag 65536 asks mmio to allocate its own I/O buffer. A null handle maps to E_FAIL
+    // (-2147467259).
+    if ((hmmioIn = mmioOpenA(strFileName, (_MMIOINFO *) null, 65536U)) == (HMMIO__ *) null)
+      return -2147467259;
+    int hr;
+    if ((hr = ReadMMIO(hmmioIn, pckInRIFF, ppwfxInfo)) < 0)
+    {
+      mmioClose(hmmioIn, 0U);
+      return hr;
+    }
+    *phmmioIn = hmmioIn;
+    return 0;
+  }
+
+  public static int WaveStartDataRead(HMMIO__ **phmmioIn, _MMCKINFO *pckIn, _MMCKINFO *pckInRIFF)
+  {
+    // The RIFF chunk's data offset is read as the fourth int of the chunk info. Adding 4 skips the
+    // form type, so the search below starts at the first subchunk.
+    if (-1 == mmioSeek(*phmmioIn, *((int *) pckInRIFF + 3) + 4, 0))
+      return -2147467259;
+    *(int *) pckIn = 1635017060;
+    // 1635017060 is the little-endian FOURCC 'data'. Flag 16 searches for that chunk id within the
+    // RIFF parent. A nonzero result means the chunk was not found and maps to E_FAIL.
+    return mmioDescend(*phmmioIn, pckIn, pckInRIFF, 16U) != 0U ? -2147467259 : 0;
+  }
+
+  /// <summary>
+  /// The format pointer starts null, so the first open and destroy skip delete.
+  /// </summary>
+  [SpecialName]
+  public static CWaveSoundRead *InitWaveSoundRead(CWaveSoundRead *x)
+  {
+    *(int *) x = 0;
+    return x;
+  }
+
+  /// <summary>
+  /// The file is closed before the format block is freed. The pointer is zeroed after delete, so a
+  /// second call does not free it twice.
+  /// </summary>
+  public static void DestroyWaveSoundRead(CWaveSoundRead *x)
+  {
+    CloseWaveSoundRead(x);
+    if (*(int *) x == 0)
+      return;
+    delete(*(void **) x);
+    *(int *) x = 0;
+  }
+
+  public static int OpenWaveSoundRead(CWaveSoundRead *x, sbyte *strFileName)
+  {
+    // A format block left over from an earlier open is released before WaveOpenFile writes a new
+    // pointer into the same slot.
+    if (*(int *) x != 0)
+    {
+      delete(*(void **) x);
+      *(int *) x = 0;
+    }
+    int hr;
+    // Layout: format pointer at 0, mmio handle at 4, data chunk info at 8, RIFF chunk info at 28.
+    if ((hr = WaveOpenFile(strFileName, (HMMIO__ **) ((byte *) x + 4), (tWAVEFORMATEX **) x, (_MMCKINFO *) ((byte *) x + 28))) < 0)
+      return hr;
+    int num;
+    // After the header is read, the reader is positioned at the start of the 'data' chunk, so the
+    // first read returns samples.
+    return (num = ResetWaveSoundRead(x)) >= 0 ? num : num;
+  }
+
+  public static int ResetWaveSoundRead(CWaveSoundRead *x)
+  {
+    // This can be called again after playback to rewind to the first sample, because it seeks back
+    // from the stored RIFF chunk info.
+    return WaveStartDataRead((HMMIO__ **) ((byte *) x + 4), (_MMCKINFO *) ((byte *) x + 8), (_MMCKINFO *) ((byte *) x + 28));
+  }
+
+  public static int ReadWaveSoundRead(CWaveSoundRead *x, uint nSizeToRead, byte *pbData, uint *pnSizeRead)
+  {
+    return WaveReadFile(*(HMMIO__ **) ((byte *) x + 4), nSizeToRead, pbData, (_MMCKINFO *) ((byte *) x + 8), pnSizeRead);
+  }
+
+  /// <summary>
+  /// The handle is always closed and success is reported, whatever mmioClose returns.
+  /// </summary>
+  public static int CloseWaveSoundRead(CWaveSoundRead *x)
+  {
+    mmioClose(*(HMMIO__ **) ((byte *) x + 4), 0U);
+    return 0;
+  }
+}
