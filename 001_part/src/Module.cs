@@ -2,9 +2,6 @@ using System.Runtime.InteropServices;
 
 internal partial class Module
 {
-    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
-    public static extern unsafe void* memcpy(void* dest, void* src, uint count);
-
     public static unsafe int SV_Recv_GameInfo(
         _SV_PACKET_GAMEINFO* lpPacket_GameInfo, 
         sbyte* lpRBuf, 

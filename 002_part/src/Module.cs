@@ -3,6 +3,15 @@ using System.Runtime.InteropServices;
 
 unsafe internal partial class Module
 {
+  // Bytes taken from received frames; a short, so the running total wraps.
+  public static short SaveRecvData;
+  public static uint RecvByte;
+  // The slot the last accepted connection took, and the id the server gave this client.
+  public static byte NetworkID;
+  public static byte MyID;
+  // Set when a game-info frame has arrived; whoever consumes it clears it.
+  public static int CL_Recv_GameInfo_Flg;
+
   [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
   public static extern int rand();
 
@@ -805,6 +814,110 @@ unsafe internal partial class Module
   public static int CloseWaveSoundRead(CWaveSoundRead *x)
   {
     mmioClose(*(HMMIO__ **) ((byte *) x + 4), 0U);
+    return 0;
+  }
+
+  /// <summary>
+  /// Layout of the X file: material count at 4, progressive mesh at 8, materials at 16, textures
+  /// at 24. Each subset is drawn after its own material and texture are set on the device.
+  /// </summary>
+  public static void bei(CXFile *x, IDirect3DDevice9 *lpD3DDevice)
+  {
+    ID3DXPMesh *mesh = *(ID3DXPMesh **) ((byte *) x + 8);
+    uint i = 0;
+    for (; i < *(uint *) ((byte *) x + 4); i++)
+    {
+      // Device slot 49 is SetMaterial and 65 SetTexture (stage 0); mesh slot 3 is DrawSubset.
+      ((delegate* unmanaged<IDirect3DDevice9 *, _D3DMATERIAL9 *, int>) (*(void ***) lpD3DDevice)[49])(lpD3DDevice, *(_D3DMATERIAL9 **) ((byte *) x + 16) + i);
+      ((delegate* unmanaged<IDirect3DDevice9 *, uint, IDirect3DTexture9 *, int>) (*(void ***) lpD3DDevice)[65])(lpD3DDevice, 0U, (*(IDirect3DTexture9 ***) ((byte *) x + 24))[i]);
+      ((delegate* unmanaged<ID3DXPMesh *, uint, int>) (*(void ***) mesh)[3])(mesh, i);
+    }
+  }
+
+  public static void bei(CXFile *x, IDirect3DDevice9 *lpD3DDevice, int SetFaces)
+  {
+    ID3DXPMesh *mesh = *(ID3DXPMesh **) ((byte *) x + 8);
+    // Mesh slot 26 is SetNumFaces: the level of detail is chosen before drawing.
+    ((delegate* unmanaged<ID3DXPMesh *, uint, int>) (*(void ***) mesh)[26])(mesh, (uint) SetFaces);
+    bei(x, lpD3DDevice);
+  }
+
+  /// <summary>
+  /// Releases each texture and the mesh (slot 2 is Release), deletes both arrays and zeroes the
+  /// pointers, so a second call finds nothing left to free.
+  /// </summary>
+  public static void bef(CXFile *x)
+  {
+    IDirect3DTexture9 **textures = *(IDirect3DTexture9 ***) ((byte *) x + 24);
+    if (textures != null)
+    {
+      uint i = 0;
+      for (; i < *(uint *) ((byte *) x + 4); i++)
+        if (textures[i] != null)
+          ((delegate* unmanaged<IDirect3DTexture9 *, uint>) (*(void ***) textures[i])[2])(textures[i]);
+      delete((void *) textures);
+      *(void **) ((byte *) x + 24) = null;
+    }
+    if (*(void **) ((byte *) x + 16) != null)
+    {
+      delete(*(void **) ((byte *) x + 16));
+      *(void **) ((byte *) x + 16) = null;
+    }
+    ID3DXPMesh *mesh = *(ID3DXPMesh **) ((byte *) x + 8);
+    if (mesh != null)
+    {
+      ((delegate* unmanaged<ID3DXPMesh *, uint>) (*(void ***) mesh)[2])(mesh);
+      *(void **) ((byte *) x + 8) = null;
+    }
+  }
+
+  /// <summary>
+  /// Reads the wave header: the RIFF chunk of form 'WAVE' and its 'fmt ' chunk. The format block is
+  /// allocated with new and written to the out pointer only on success; any failure is E_FAIL.
+  /// </summary>
+  public static int ReadMMIO(HMMIO__ *hmmioIn, _MMCKINFO *pckInRIFF, tWAVEFORMATEX **ppwfxInfo)
+  {
+    _MMCKINFO ckIn;
+    byte *pcm = stackalloc byte[16];
+    ushort cbExtraBytes = 0;
+    // 1179011410 is the FOURCC 'RIFF' and 1163280727 'WAVE', the form type at offset 8.
+    if (mmioDescend(hmmioIn, pckInRIFF, (_MMCKINFO *) null, 0U) != 0U || *(int *) pckInRIFF != 1179011410 || *((int *) pckInRIFF + 2) != 1163280727)
+      return -2147467259;
+    // 544501094 is 'fmt '; flag 16 (MMIO_FINDCHUNK) searches for it inside the RIFF chunk.
+    *(int *) &ckIn = 544501094;
+    if (mmioDescend(hmmioIn, &ckIn, pckInRIFF, 16U) != 0U || mmioRead(hmmioIn, (sbyte *) pcm, 16) != 16)
+      return -2147467259;
+    // A format tag other than PCM (1) is followed by the count of extra format bytes.
+    if (*(ushort *) pcm != (ushort) 1 && mmioRead(hmmioIn, (sbyte *) &cbExtraBytes, 2) != 2)
+      return -2147467259;
+    tWAVEFORMATEX *pwfx = (tWAVEFORMATEX *) @new(18U + cbExtraBytes);
+    if (pwfx == null)
+      return -2147467259;
+    memcpy((void *) pwfx, (void *) pcm, 16U);
+    *(ushort *) ((byte *) pwfx + 16) = cbExtraBytes;
+    if (cbExtraBytes != 0 && mmioRead(hmmioIn, (sbyte *) pwfx + 18, (int) cbExtraBytes) != (int) cbExtraBytes || mmioAscend(hmmioIn, &ckIn, 0U) != 0U)
+    {
+      delete((void *) pwfx);
+      return -2147467259;
+    }
+    *ppwfxInfo = pwfx;
+    return 0;
+  }
+
+  /// <summary>
+  /// Reads at most the bytes left in the data chunk; its size at offset 4 of the chunk info is
+  /// lowered by what was read, so reads stop at the chunk's end.
+  /// </summary>
+  public static int WaveReadFile(HMMIO__ *hmmioIn, uint cbRead, byte *pbDest, _MMCKINFO *pckIn, uint *cbActualRead)
+  {
+    *cbActualRead = 0U;
+    if (cbRead > *((uint *) pckIn + 1))
+      cbRead = *((uint *) pckIn + 1);
+    int num = mmioRead(hmmioIn, (sbyte *) pbDest, (int) cbRead);
+    if (num == -1)
+      return -2147467259;
+    *((uint *) pckIn + 1) -= (uint) num;
+    *cbActualRead = (uint) num;
     return 0;
   }
 }
