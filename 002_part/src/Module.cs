@@ -787,8 +787,8 @@ unsafe internal partial class Module
       *(int *) x = 0;
     }
     int hr;
-    // Layout: format pointer at 0, mmio handle at 4, data chunk info at 8, RIFF chunk info at 28.
-    if ((hr = WaveOpenFile(strFileName, (HMMIO__ **) ((byte *) x + 4), (tWAVEFORMATEX **) x, (_MMCKINFO *) ((byte *) x + 28))) < 0)
+    // Layout: format pointer at 0, mmio handle at 8, data chunk info at 16, RIFF chunk info at 36.
+    if ((hr = WaveOpenFile(strFileName, (HMMIO__ **) ((byte *) x + 8), (tWAVEFORMATEX **) x, (_MMCKINFO *) ((byte *) x + 36))) < 0)
       return hr;
     int num;
     // After the header is read, the reader is positioned at the start of the 'data' chunk, so the
@@ -800,12 +800,12 @@ unsafe internal partial class Module
   {
     // This can be called again after playback to rewind to the first sample, because it seeks back
     // from the stored RIFF chunk info.
-    return WaveStartDataRead((HMMIO__ **) ((byte *) x + 4), (_MMCKINFO *) ((byte *) x + 8), (_MMCKINFO *) ((byte *) x + 28));
+    return WaveStartDataRead((HMMIO__ **) ((byte *) x + 8), (_MMCKINFO *) ((byte *) x + 16), (_MMCKINFO *) ((byte *) x + 36));
   }
 
   public static int ReadWaveSoundRead(CWaveSoundRead *x, uint nSizeToRead, byte *pbData, uint *pnSizeRead)
   {
-    return WaveReadFile(*(HMMIO__ **) ((byte *) x + 4), nSizeToRead, pbData, (_MMCKINFO *) ((byte *) x + 8), pnSizeRead);
+    return WaveReadFile(*(HMMIO__ **) ((byte *) x + 8), nSizeToRead, pbData, (_MMCKINFO *) ((byte *) x + 16), pnSizeRead);
   }
 
   /// <summary>
@@ -813,7 +813,7 @@ unsafe internal partial class Module
   /// </summary>
   public static int CloseWaveSoundRead(CWaveSoundRead *x)
   {
-    mmioClose(*(HMMIO__ **) ((byte *) x + 4), 0U);
+    mmioClose(*(HMMIO__ **) ((byte *) x + 8), 0U);
     return 0;
   }
 
