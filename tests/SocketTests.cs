@@ -25,18 +25,19 @@ public unsafe class SocketTests
     client.Connect(listener.LocalEndpoint);
     using var peer = listener.AcceptSocket();
     peer.Send(new byte[5000]);
-    var peerDone = Task.Run(() =>
+    var peerDone = new Thread(() =>
     {
       var b = new byte[64];
       while (peer.Receive(b) > 0) { }
       peer.Close();
     });
+    peerDone.Start();
     int fd = (int) client.Handle;
     // The module closes this descriptor; .NET must not close it again.
     client.SafeHandle.SetHandleAsInvalid();
     CSocket s = Connected();
     Module.ShutdownSocket(&s, (uint) fd);
-    Assert.True(peerDone.Wait(5000));
+    Assert.True(peerDone.Join(5000));
     Assert.Equal(0, *((byte *) &s + 5268));
     Assert.Equal(0, *(int *) ((byte *) &s + 5272));
     Assert.Equal(-1, fcntl(fd, F_GETFD));
