@@ -16,14 +16,20 @@ public unsafe class SocketTests
     return s;
   }
 
-  [Fact]
-  public void ShutdownDrainsThenClosesTheSocket()
+  static (Socket, Socket) Pair()
   {
     using var listener = new TcpListener(IPAddress.Loopback, 0);
     listener.Start();
     var client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
     client.Connect(listener.LocalEndpoint);
-    using var peer = listener.AcceptSocket();
+    return (client, listener.AcceptSocket());
+  }
+
+  [Fact]
+  public void ShutdownDrainsThenClosesTheSocket()
+  {
+    var (client, peer) = Pair();
+    using var _ = peer;
     peer.Send(new byte[5000]);
     var peerDone = new Thread(() =>
     {
@@ -44,15 +50,17 @@ public unsafe class SocketTests
   }
 
   [Fact]
-  public void ShutdownOfANonSocketStopsAtTheFailedRecv()
+  public void ShutdownClosesASocketWhoseRecvWouldBlock()
   {
-    using var file = File.OpenHandle(Path.GetTempFileName());
-    int fd = (int) file.DangerousGetHandle();
+    var (client, peer) = Pair();
+    using var _ = peer;
+    client.Blocking = false;
+    int fd = (int) client.Handle;
+    client.SafeHandle.SetHandleAsInvalid();
     CSocket s = Connected();
     Module.ShutdownSocket(&s, (uint) fd);
     Assert.Equal(-1, *(int *) ((byte *) &s + 5276));
     Assert.Equal(0, *((byte *) &s + 5268));
-    Assert.Equal(0, *(int *) ((byte *) &s + 5272));
-    Assert.NotEqual(-1, fcntl(fd, F_GETFD));
+    Assert.Equal(-1, fcntl(fd, F_GETFD));
   }
 }

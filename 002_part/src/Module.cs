@@ -686,10 +686,9 @@ unsafe internal partial class Module
     {
       int num = recv(sock, (sbyte *) x + 1152, 4096, 0);
       *(int *) ((byte *) x + 5276) = num;
-      // On a socket error the method returns here, and neither the full shutdown nor closesocket
-      // below is reached.
+      // On a socket error the drain stops, and the socket is still shut down and closed below.
       if (num == -1)
-        return;
+        break;
     }
     while (*(int *) ((byte *) x + 5276) != 0);
     // Mode 2 shuts down both directions before the handle is released.
@@ -779,10 +778,11 @@ unsafe internal partial class Module
 
   public static int OpenWaveSoundRead(CWaveSoundRead *x, sbyte *strFileName)
   {
-    // A format block left over from an earlier open is released before WaveOpenFile writes a new
-    // pointer into the same slot.
+    // A format block left over from an earlier open is released, and that open's file closed,
+    // before WaveOpenFile writes new pointers into the same slots.
     if (*(int *) x != 0)
     {
+      CloseWaveSoundRead(x);
       delete(*(void **) x);
       *(int *) x = 0;
     }
