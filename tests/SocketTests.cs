@@ -61,6 +61,7 @@ public unsafe class SocketTests
     Module.ShutdownSocket(&s, (uint) fd);
     Assert.Equal(-1, *(int *) ((byte *) &s + 5276));
     Assert.Equal(0, *((byte *) &s + 5268));
+    Assert.Equal(0, *(int *) ((byte *) &s + 5272));
     Assert.Equal(-1, fcntl(fd, F_GETFD));
   }
 }
