@@ -649,12 +649,12 @@ unsafe internal partial class Module
 
   public static void DrawObject(CObject *x, IDirect3DDevice9 *lpD3DDevice)
   {
-    bei(*(CXFile **) ((byte *) x + 528), lpD3DDevice);
+    DrawXFile(*(CXFile **) ((byte *) x + 528), lpD3DDevice);
   }
 
   public static void DrawObject(CObject *x, IDirect3DDevice9 *lpD3DDevice, int SetFaces)
   {
-    bei(*(CXFile **) ((byte *) x + 528), lpD3DDevice, SetFaces);
+    DrawXFile(*(CXFile **) ((byte *) x + 528), lpD3DDevice, SetFaces);
   }
 
   /// <summary>
@@ -717,7 +717,7 @@ unsafe internal partial class Module
 
   public static void DestroyXFile(CXFile *x)
   {
-    bef(x);
+    ReleaseXFile(x);
   }
 
   /// <summary>
@@ -821,7 +821,7 @@ unsafe internal partial class Module
   /// Layout of the X file: material count at 4, progressive mesh at 8, materials at 16, textures
   /// at 24. Each subset is drawn after its own material and texture are set on the device.
   /// </summary>
-  public static void bei(CXFile *x, IDirect3DDevice9 *lpD3DDevice)
+  public static void DrawXFile(CXFile *x, IDirect3DDevice9 *lpD3DDevice)
   {
     ID3DXPMesh *mesh = *(ID3DXPMesh **) ((byte *) x + 8);
     uint i = 0;
@@ -834,19 +834,19 @@ unsafe internal partial class Module
     }
   }
 
-  public static void bei(CXFile *x, IDirect3DDevice9 *lpD3DDevice, int SetFaces)
+  public static void DrawXFile(CXFile *x, IDirect3DDevice9 *lpD3DDevice, int SetFaces)
   {
     ID3DXPMesh *mesh = *(ID3DXPMesh **) ((byte *) x + 8);
     // Mesh slot 26 is SetNumFaces: the level of detail is chosen before drawing.
     ((delegate* unmanaged<ID3DXPMesh *, uint, int>) (*(void ***) mesh)[26])(mesh, (uint) SetFaces);
-    bei(x, lpD3DDevice);
+    DrawXFile(x, lpD3DDevice);
   }
 
   /// <summary>
   /// Releases each texture and the mesh (slot 2 is Release), deletes both arrays and zeroes the
   /// pointers, so a second call finds nothing left to free.
   /// </summary>
-  public static void bef(CXFile *x)
+  public static void ReleaseXFile(CXFile *x)
   {
     IDirect3DTexture9 **textures = *(IDirect3DTexture9 ***) ((byte *) x + 24);
     if (textures != null)
