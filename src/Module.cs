@@ -324,20 +324,17 @@ unsafe internal partial class Module
   public static float atan2f(float _X, float _Y)
   {
     // Computed in double through the C runtime and narrowed back to float.
-    float _result = (float) atan2((double) _X, (double) _Y);
-    return _result;
+    return (float) atan2((double) _X, (double) _Y);
   }
 
   public static float sinf(float _X)
   {
-    float _result = (float) sin((double) _X);
-    return _result;
+    return (float) sin((double) _X);
   }
 
   public static float sqrtf(float _X)
   {
-    float _result = (float) sqrt((double) _X);
-    return _result;
+    return (float) sqrt((double) _X);
   }
 
   /// <summary>
@@ -346,14 +343,12 @@ unsafe internal partial class Module
   /// </summary>
   public static float atan2(float _Y, float _X)
   {
-    float _result = atan2f(_Y, _X);
-    return _result;
+    return atan2f(_Y, _X);
   }
 
   public static float sin(float _X)
   {
-    float _result = sinf(_X);
-    return _result;
+    return sinf(_X);
   }
 
   [SpecialName]
@@ -378,8 +373,7 @@ unsafe internal partial class Module
   public static D3DXVECTOR3 *SubtractVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
   {
     InitVector3(y, *((float *) x) - *((float *) __unnamed000), *((float *) x + 1) - *((float *) __unnamed000 + 1), *((float *) x + 2) - *((float *) __unnamed000 + 2));
-    D3DXVECTOR3 *_result = y;
-    return _result;
+    return y;
   }
 
   /// <summary>
@@ -388,8 +382,7 @@ unsafe internal partial class Module
   /// </summary>
   public static float D3DXVec3Length(D3DXVECTOR3 *pV)
   {
-    float _result = sqrtf(*((float *) pV) * *((float *) pV) + *((float *) pV + 1) * *((float *) pV + 1) + *((float *) pV + 2) * *((float *) pV + 2));
-    return _result;
+    return sqrtf(*((float *) pV) * *((float *) pV) + *((float *) pV + 1) * *((float *) pV + 1) + *((float *) pV + 2) * *((float *) pV + 2));
   }
 
   public static D3DXVECTOR3 *AddAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *__unnamed000)
@@ -397,8 +390,7 @@ unsafe internal partial class Module
     *((float *) x) = *((float *) x) + *((float *) __unnamed000);
     *((float *) x + 1) = *((float *) x + 1) + *((float *) __unnamed000 + 1);
     *((float *) x + 2) = *((float *) x + 2) + *((float *) __unnamed000 + 2);
-    D3DXVECTOR3 *_result = x;
-    return _result;
+    return x;
   }
 
   /// <summary>
@@ -408,8 +400,7 @@ unsafe internal partial class Module
   public static D3DXMATRIX *MultiplyAssignMatrix(D3DXMATRIX *x, D3DXMATRIX *__unnamed000)
   {
     D3DXMatrixMultiply(x, x, __unnamed000);
-    D3DXMATRIX *_result = x;
-    return _result;
+    return x;
   }
 
   [SpecialName]
@@ -460,8 +451,7 @@ unsafe internal partial class Module
     *((float *) pOut + 10) = 1.0F;
     *((float *) pOut + 5) = 1.0F;
     *((float *) pOut) = 1.0F;
-    D3DXMATRIX *_result = pOut;
-    return _result;
+    return pOut;
   }
 
   public static int CL_Recv_JoinInfo(_CL_PACKET_JOININFO *lpPacket_JoinInfo, sbyte *lpRBuf, int len)
@@ -472,11 +462,11 @@ unsafe internal partial class Module
     // + packSize <= len keeps the closing marker inside the received bytes. Join packets use
     // marker 100 and a length of 4.
     for (; i + (int) packSize <= len; i++)
-      if ((int) *((sbyte *) lpRBuf + i) == 100 && (int) *((sbyte *) lpRBuf + i + 1) == (int) packSize && (int) *((sbyte *) lpRBuf + i + (int) packSize - 1) == 100)
+      if (*(lpRBuf + i) == 100 && *(lpRBuf + i + 1) == (int) packSize && *(lpRBuf + i + (int) packSize - 1) == 100)
       {
         // Only the first frame that matches is taken. Any later join frame in the same buffer is
         // left for another call.
-        memcpy((void *) lpPacket_JoinInfo, (void *) ((sbyte *) lpRBuf + i), packSize);
+        memcpy(lpPacket_JoinInfo, lpRBuf + i, packSize);
         // Byte 2 of the join frame holds this client's id. A second match overwrites it.
         MyID = *((byte *) lpPacket_JoinInfo + 2);
         // The total is counted per accepted frame, so a short cast of 4 cannot overflow for a
@@ -495,12 +485,12 @@ unsafe internal partial class Module
     // Game frames use marker 101 and a fixed length of 8. A buffer holding fewer than 8 bytes
     // never enters the loop, and the method returns 0.
     for (; i + (int) packSize <= len; i++)
-      if ((int) *((sbyte *) lpRBuf + i) == 101 && (int) *((sbyte *) lpRBuf + i + 1) == (int) packSize && (int) *((sbyte *) lpRBuf + i + (int) packSize - 1) == 101)
+      if (*(lpRBuf + i) == 101 && *(lpRBuf + i + 1) == (int) packSize && *(lpRBuf + i + (int) packSize - 1) == 101)
       {
         // Clearing the opening marker below stops the same frame from matching again if this
         // buffer is rescanned. A join frame, by contrast, stays matchable.
-        memcpy((void *) lpPacket_GameInfo, (void *) ((sbyte *) lpRBuf + i), packSize);
-        *((sbyte *) lpRBuf + i) = (sbyte) 0;
+        memcpy(lpPacket_GameInfo, lpRBuf + i, packSize);
+        *(lpRBuf + i) = 0;
         // The flag is only ever set here. Resetting it is left to whoever consumes the packet.
         CL_Recv_GameInfo_Flg = 1;
         SaveRecvData += (short) packSize;
@@ -515,8 +505,7 @@ unsafe internal partial class Module
     *((float *) x) = *((float *) x) - *((float *) __unnamed000);
     *((float *) x + 1) = *((float *) x + 1) - *((float *) __unnamed000 + 1);
     *((float *) x + 2) = *((float *) x + 2) - *((float *) __unnamed000 + 2);
-    D3DXVECTOR3 *_result = x;
-    return _result;
+    return x;
   }
 
   /// <summary>
@@ -526,8 +515,7 @@ unsafe internal partial class Module
   public static D3DXVECTOR3 *AddVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
   {
     InitVector3(y, *((float *) x) + *((float *) __unnamed000), *((float *) x + 1) + *((float *) __unnamed000 + 1), *((float *) x + 2) + *((float *) __unnamed000 + 2));
-    D3DXVECTOR3 *_result = y;
-    return _result;
+    return y;
   }
 
   /// <summary>
@@ -537,7 +525,7 @@ unsafe internal partial class Module
   /// </summary>
   public static void SetBillBoardColor(CBillBoard *x, byte Alpha, byte Color)
   {
-    *(int *) ((byte *) x + 648) = ((int) Alpha & 255) << 24 | ((int) Color & 255) << 16 | ((int) Color & 255) << 8 | (int) Color & 255;
+    *(int *) ((byte *) x + 648) = (Alpha & 255) << 24 | (Color & 255) << 16 | (Color & 255) << 8 | Color & 255;
     *(int *) ((byte *) x + 624) = *(int *) ((byte *) x + 648);
     *(int *) ((byte *) x + 600) = *(int *) ((byte *) x + 624);
     *(int *) ((byte *) x + 576) = *(int *) ((byte *) x + 600);
@@ -545,14 +533,12 @@ unsafe internal partial class Module
 
   public static float cosf(float _X)
   {
-    float _result = (float) cos((double) _X);
-    return _result;
+    return (float) cos((double) _X);
   }
 
   public static float cos(float _X)
   {
-    float _result = cosf(_X);
-    return _result;
+    return cosf(_X);
   }
 
   public static D3DXVECTOR3 *D3DXVec3Subtract(D3DXVECTOR3 *pOut, D3DXVECTOR3 *pV1, D3DXVECTOR3 *pV2)
@@ -560,8 +546,7 @@ unsafe internal partial class Module
     *((float *) pOut) = *((float *) pV1) - *((float *) pV2);
     *((float *) pOut + 1) = *((float *) pV1 + 1) - *((float *) pV2 + 1);
     *((float *) pOut + 2) = *((float *) pV1 + 2) - *((float *) pV2 + 2);
-    D3DXVECTOR3 *_result = pOut;
-    return _result;
+    return pOut;
   }
 
   [SpecialName]
@@ -590,7 +575,7 @@ unsafe internal partial class Module
     // The arguments are default mip levels, usage 0, format from the file, managed pool (1), no
     // filtering (1) and default mip filtering. Color is the color key made transparent. The
     // HRESULT collapses to 1 on success and 0 on failure.
-    return D3DXCreateTextureFromFileExA(*(IDirect3DDevice9 **) ((byte *) x + 4), fname, (uint) W, (uint) H, uint.MaxValue, 0U, 0, 1, 1U, uint.MaxValue, Color, (_D3DXIMAGE_INFO *) null, (tagPALETTEENTRY *) null, lpTex) >= 0 ? 1 : 0;
+    return D3DXCreateTextureFromFileExA(*(IDirect3DDevice9 **) ((byte *) x + 4), fname, (uint) W, (uint) H, uint.MaxValue, 0U, 0, 1, 1U, uint.MaxValue, Color, null, null, lpTex) >= 0 ? 1 : 0;
   }
 
   /// <summary>
@@ -600,8 +585,8 @@ unsafe internal partial class Module
   /// </summary>
   public static void SetExplodeFrames(CExplode *x, int Num_x, int Num_y, float Start_x, float Start_y)
   {
-    *(float *) ((byte *) x + 676) = 1.0F / (float) Num_x;
-    *(float *) ((byte *) x + 680) = 1.0F / (float) Num_y;
+    *(float *) ((byte *) x + 676) = 1.0F / Num_x;
+    *(float *) ((byte *) x + 680) = 1.0F / Num_y;
     *(float *) ((byte *) x + 668) = Start_x;
     *(float *) ((byte *) x + 660) = Start_x;
     *(float *) ((byte *) x + 672) = Start_y;
@@ -610,8 +595,7 @@ unsafe internal partial class Module
 
   public static float tanf(float _X)
   {
-    float _result = (float) tan((double) _X);
-    return _result;
+    return (float) tan((double) _X);
   }
 
   /// <summary>
@@ -664,7 +648,7 @@ unsafe internal partial class Module
   [SpecialName]
   public static CSocket *InitSocket(CSocket *x)
   {
-    *((sbyte *) x + 5268) = (sbyte) 0;
+    *((sbyte *) x + 5268) = 0;
     *(int *) ((byte *) x + 5272) = 0;
     return x;
   }
@@ -676,7 +660,7 @@ unsafe internal partial class Module
   public static void ShutdownSocket(CSocket *x, uint sock)
   {
     *(int *) ((byte *) x + 5272) = 0;
-    *((sbyte *) x + 5268) = (sbyte) 0;
+    *((sbyte *) x + 5268) = 0;
     // Mode 1 stops sending only. The peer sees end of stream while this side can still read what
     // is left.
     shutdown(sock, 1);
@@ -726,10 +710,10 @@ unsafe internal partial class Module
   /// </summary>
   public static int WaveOpenFile(sbyte *strFileName, HMMIO__ **phmmioIn, tWAVEFORMATEX **ppwfxInfo, _MMCKINFO *pckInRIFF)
   {
-    HMMIO__ *hmmioIn = (HMMIO__ *) null;
+    HMMIO__ *hmmioIn = null;
     // Flag 65536 asks mmio to allocate its own I/O buffer. A null handle maps to E_FAIL
     // (-2147467259).
-    if ((hmmioIn = mmioOpenA(strFileName, (_MMIOINFO *) null, 65536U)) == (HMMIO__ *) null)
+    if ((hmmioIn = mmioOpenA(strFileName, null, 65536U)) == null)
       return -2147467259;
     int hr;
     if ((hr = ReadMMIO(hmmioIn, pckInRIFF, ppwfxInfo)) < 0)
@@ -790,10 +774,9 @@ unsafe internal partial class Module
     // Layout: format pointer at 0, mmio handle at 8, data chunk info at 16, RIFF chunk info at 36.
     if ((hr = WaveOpenFile(strFileName, (HMMIO__ **) ((byte *) x + 8), (tWAVEFORMATEX **) x, (_MMCKINFO *) ((byte *) x + 36))) < 0)
       return hr;
-    int num;
     // After the header is read, the reader is positioned at the start of the 'data' chunk, so the
     // first read returns samples.
-    return (num = ResetWaveSoundRead(x)) >= 0 ? num : num;
+    return ResetWaveSoundRead(x);
   }
 
   public static int ResetWaveSoundRead(CWaveSoundRead *x)
@@ -855,7 +838,7 @@ unsafe internal partial class Module
       for (; i < *(uint *) ((byte *) x + 4); i++)
         if (textures[i] != null)
           ((delegate* unmanaged<IDirect3DTexture9 *, uint>) (*(void ***) textures[i])[2])(textures[i]);
-      delete((void *) textures);
+      delete(textures);
       *(void **) ((byte *) x + 24) = null;
     }
     if (*(void **) ((byte *) x + 16) != null)
@@ -881,23 +864,23 @@ unsafe internal partial class Module
     byte *pcm = stackalloc byte[16];
     ushort cbExtraBytes = 0;
     // 1179011410 is the FOURCC 'RIFF' and 1163280727 'WAVE', the form type at offset 8.
-    if (mmioDescend(hmmioIn, pckInRIFF, (_MMCKINFO *) null, 0U) != 0U || *(int *) pckInRIFF != 1179011410 || *((int *) pckInRIFF + 2) != 1163280727)
+    if (mmioDescend(hmmioIn, pckInRIFF, null, 0U) != 0U || *(int *) pckInRIFF != 1179011410 || *((int *) pckInRIFF + 2) != 1163280727)
       return -2147467259;
     // 544501094 is 'fmt '; flag 16 (MMIO_FINDCHUNK) searches for it inside the RIFF chunk.
     *(int *) &ckIn = 544501094;
     if (mmioDescend(hmmioIn, &ckIn, pckInRIFF, 16U) != 0U || mmioRead(hmmioIn, (sbyte *) pcm, 16) != 16)
       return -2147467259;
     // A format tag other than PCM (1) is followed by the count of extra format bytes.
-    if (*(ushort *) pcm != (ushort) 1 && mmioRead(hmmioIn, (sbyte *) &cbExtraBytes, 2) != 2)
+    if (*(ushort *) pcm != 1 && mmioRead(hmmioIn, (sbyte *) &cbExtraBytes, 2) != 2)
       return -2147467259;
     tWAVEFORMATEX *pwfx = (tWAVEFORMATEX *) @new(18U + cbExtraBytes);
     if (pwfx == null)
       return -2147467259;
-    memcpy((void *) pwfx, (void *) pcm, 16U);
+    memcpy(pwfx, pcm, 16U);
     *(ushort *) ((byte *) pwfx + 16) = cbExtraBytes;
-    if (cbExtraBytes != 0 && mmioRead(hmmioIn, (sbyte *) pwfx + 18, (int) cbExtraBytes) != (int) cbExtraBytes || mmioAscend(hmmioIn, &ckIn, 0U) != 0U)
+    if (cbExtraBytes != 0 && mmioRead(hmmioIn, (sbyte *) pwfx + 18, cbExtraBytes) != cbExtraBytes || mmioAscend(hmmioIn, &ckIn, 0U) != 0U)
     {
-      delete((void *) pwfx);
+      delete(pwfx);
       return -2147467259;
     }
     *ppwfxInfo = pwfx;
