@@ -352,28 +352,28 @@ unsafe internal partial class Module
   }
 
   [SpecialName]
-  public static D3DXFLOAT16 *CopyFloat16(D3DXFLOAT16 *x, D3DXFLOAT16 *__unnamed000)
+  public static D3DXFLOAT16 *CopyFloat16(D3DXFLOAT16 *x, D3DXFLOAT16 *other)
   {
-    *((ushort *) x) = *((ushort *) __unnamed000);
+    *((ushort *) x) = *((ushort *) other);
     return x;
   }
 
   [SpecialName]
-  public static D3DXVECTOR3 *InitVector3(D3DXVECTOR3 *@as, float x, float y, float z)
+  public static D3DXVECTOR3 *InitVector3(D3DXVECTOR3 *v, float x, float y, float z)
   {
-    *((float *) @as) = x;
-    *((float *) @as + 1) = y;
-    *((float *) @as + 2) = z;
-    return @as;
+    *((float *) v) = x;
+    *((float *) v + 1) = y;
+    *((float *) v + 2) = z;
+    return v;
   }
 
   /// <summary>
-  /// The difference x - third is written into y and returned. x itself is left unchanged.
+  /// The difference x - other is written into result and returned. x itself is left unchanged.
   /// </summary>
-  public static D3DXVECTOR3 *SubtractVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
+  public static D3DXVECTOR3 *SubtractVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *result, D3DXVECTOR3 *other)
   {
-    InitVector3(y, *((float *) x) - *((float *) __unnamed000), *((float *) x + 1) - *((float *) __unnamed000 + 1), *((float *) x + 2) - *((float *) __unnamed000 + 2));
-    return y;
+    InitVector3(result, *((float *) x) - *((float *) other), *((float *) x + 1) - *((float *) other + 1), *((float *) x + 2) - *((float *) other + 2));
+    return result;
   }
 
   /// <summary>
@@ -385,11 +385,11 @@ unsafe internal partial class Module
     return sqrtf(*((float *) pV) * *((float *) pV) + *((float *) pV + 1) * *((float *) pV + 1) + *((float *) pV + 2) * *((float *) pV + 2));
   }
 
-  public static D3DXVECTOR3 *AddAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *__unnamed000)
+  public static D3DXVECTOR3 *AddAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *other)
   {
-    *((float *) x) = *((float *) x) + *((float *) __unnamed000);
-    *((float *) x + 1) = *((float *) x + 1) + *((float *) __unnamed000 + 1);
-    *((float *) x + 2) = *((float *) x + 2) + *((float *) __unnamed000 + 2);
+    *((float *) x) = *((float *) x) + *((float *) other);
+    *((float *) x + 1) = *((float *) x + 1) + *((float *) other + 1);
+    *((float *) x + 2) = *((float *) x + 2) + *((float *) other + 2);
     return x;
   }
 
@@ -397,9 +397,9 @@ unsafe internal partial class Module
   /// The result is x * other, written back into x. With D3DX row vectors, the transform in x
   /// applies first, so swapping the operands changes the result.
   /// </summary>
-  public static D3DXMATRIX *MultiplyAssignMatrix(D3DXMATRIX *x, D3DXMATRIX *__unnamed000)
+  public static D3DXMATRIX *MultiplyAssignMatrix(D3DXMATRIX *x, D3DXMATRIX *other)
   {
-    D3DXMatrixMultiply(x, x, __unnamed000);
+    D3DXMatrixMultiply(x, x, other);
     return x;
   }
 
@@ -422,11 +422,11 @@ unsafe internal partial class Module
   }
 
   [SpecialName]
-  public static D3DXVECTOR2 *InitVector2(D3DXVECTOR2 *z, float x, float y)
+  public static D3DXVECTOR2 *InitVector2(D3DXVECTOR2 *v, float x, float y)
   {
-    *((float *) z) = x;
-    *((float *) z + 1) = y;
-    return z;
+    *((float *) v) = x;
+    *((float *) v + 1) = y;
+    return v;
   }
 
   /// <summary>
@@ -500,22 +500,22 @@ unsafe internal partial class Module
     return 0;
   }
 
-  public static D3DXVECTOR3 *SubtractAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *__unnamed000)
+  public static D3DXVECTOR3 *SubtractAssignVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *other)
   {
-    *((float *) x) = *((float *) x) - *((float *) __unnamed000);
-    *((float *) x + 1) = *((float *) x + 1) - *((float *) __unnamed000 + 1);
-    *((float *) x + 2) = *((float *) x + 2) - *((float *) __unnamed000 + 2);
+    *((float *) x) = *((float *) x) - *((float *) other);
+    *((float *) x + 1) = *((float *) x + 1) - *((float *) other + 1);
+    *((float *) x + 2) = *((float *) x + 2) - *((float *) other + 2);
     return x;
   }
 
   /// <summary>
-  /// The sum x + third is written into y. y may alias x, because every component is read before
-  /// InitVector3 writes.
+  /// The sum x + other is written into result, which may alias x, because every component is read
+  /// before InitVector3 writes.
   /// </summary>
-  public static D3DXVECTOR3 *AddVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *y, D3DXVECTOR3 *__unnamed000)
+  public static D3DXVECTOR3 *AddVector3(D3DXVECTOR3 *x, D3DXVECTOR3 *result, D3DXVECTOR3 *other)
   {
-    InitVector3(y, *((float *) x) + *((float *) __unnamed000), *((float *) x + 1) + *((float *) __unnamed000 + 1), *((float *) x + 2) + *((float *) __unnamed000 + 2));
-    return y;
+    InitVector3(result, *((float *) x) + *((float *) other), *((float *) x + 1) + *((float *) other + 1), *((float *) x + 2) + *((float *) other + 2));
+    return result;
   }
 
   /// <summary>
@@ -602,9 +602,9 @@ unsafe internal partial class Module
   /// Position, the three rotations and scale are kept as separate matrices inside the object, at
   /// offsets 4, 132, 196, 260 and 324.
   /// </summary>
-  public static void SetObjectPosition(CObject *@as, float x, float y, float z)
+  public static void SetObjectPosition(CObject *obj, float x, float y, float z)
   {
-    D3DXMatrixTranslation((D3DXMATRIX *) ((byte *) @as + 4), x, y, z);
+    D3DXMatrixTranslation((D3DXMATRIX *) ((byte *) obj + 4), x, y, z);
   }
 
   /// <summary>
@@ -626,9 +626,9 @@ unsafe internal partial class Module
     D3DXMatrixRotationZ((D3DXMATRIX *) ((byte *) x + 260), Ang * 0.017453292F);
   }
 
-  public static void SetObjectScale(CObject *@as, float x, float y, float z)
+  public static void SetObjectScale(CObject *obj, float x, float y, float z)
   {
-    D3DXMatrixScaling((D3DXMATRIX *) ((byte *) @as + 324), x, y, z);
+    D3DXMatrixScaling((D3DXMATRIX *) ((byte *) obj + 324), x, y, z);
   }
 
   public static void DrawObject(CObject *x, IDirect3DDevice9 *lpD3DDevice)
